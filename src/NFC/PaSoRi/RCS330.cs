@@ -2,7 +2,7 @@ namespace DrameTor.NFC.PaSoRi
 {
     using System;
     using System.Runtime.InteropServices;
-    public class RCS330 : DrameTor.NFC.IFeliCa, IDisposable
+    public class RCS330 : DrameTor.NFC.PaSoRi.IFeliCa, IDisposable
     {
         /* 標準パケットサイズ */
         public const int PacketBytes = 16;
