@@ -225,11 +225,11 @@ namespace DrameTor.NFC.PaSoRi
             /* Byte配列アドレス取得 */
             /* 再利用するのでここで変換用アドレスを作成する。 */
             m_gchSystemCode = GCHandle.Alloc(m_bytSystemCode, GCHandleType.Pinned);
-            m_stPolling.lngSystemCode = m_gchSystemCode.AddrOfPinnedObject().ToInt32();
+            m_stPolling.lngSystemCode = m_gchSystemCode.AddrOfPinnedObject();
             m_gchCardIdm = GCHandle.Alloc(m_bytCardIdm, GCHandleType.Pinned);
-            m_stCard.lngCardIdm = m_gchCardIdm.AddrOfPinnedObject().ToInt32();
+            m_stCard.lngCardIdm = m_gchCardIdm.AddrOfPinnedObject();
             m_gchCardPmm = GCHandle.Alloc(m_bytCardPmm, GCHandleType.Pinned);
-            m_stCard.lngCardPmm = m_gchCardPmm.AddrOfPinnedObject().ToInt32();
+            m_stCard.lngCardPmm = m_gchCardPmm.AddrOfPinnedObject();
             m_gchNumberOfCards = GCHandle.Alloc(m_bytNumberOfCards, GCHandleType.Pinned);
             return blRet;
         }

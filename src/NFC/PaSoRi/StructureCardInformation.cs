@@ -8,11 +8,11 @@ namespace DrameTor.NFC.PaSoRi
         /// <summary>
         /// IDm
         /// </summary>
-        public int lngCardIdm;
+        public System.IntPtr lngCardIdm;
 
         /// <summary>
         /// Pmm
         /// </summary>
-        public int lngCardPmm;
+        public System.IntPtr lngCardPmm;
     }
 }

@@ -8,7 +8,7 @@ namespace DrameTor.NFC.PaSoRi
         /// <summary>
         /// システムコード。ISO/IEC 18092だとここに入力するとDetectRequestまでできる
         /// </summary>
-        public int lngSystemCode;
+        public System.IntPtr lngSystemCode;
 
         /// <summary>
         /// タイムスロット
