@@ -18,9 +18,6 @@ namespace DrameTor.Tests
 
         public KT295FTests()
         {
-            // 前のテストのロガーのデストラクタ(felica.dllのクローズ)をここで済ませる
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             File.WriteAllBytes(Card, IDm.Concat(new byte[8]).Concat(TestData.Registers())
                 .Concat(TestData.Slots(1000, 0, 998, -3, 1002, 5, -1, -1, 1000, 0, 1000, 0, 1000, 0))
                 .Concat(TestData.Slots(1001, 1, -1, -1, 999, -2, -1, -1, -1, -1, -1, -1, -1, -1)).ToArray());
@@ -55,6 +52,15 @@ namespace DrameTor.Tests
             Assert.True(reader.Polling(0xFEE1, 0));
             Assert.Equal("012E457689ABCDEF", reader.IDm);
             Assert.True(reader.Close());
+        }
+
+        [Fact]
+        public void F1_DisposingAnotherReaderLeavesThisOneOpen()
+        {
+            var other = new RCS330();
+            OpenAndPoll();
+            other.Dispose();
+            Assert.True(m_logger.IDm.Read());
         }
 
         [Fact]
@@ -118,11 +124,16 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void NoCard_IDmReadFails()
+        public void NoCardOrReadError_IDmReadFailsUntilTheCardIsBack()
         {
+            var card = File.ReadAllBytes(Card);
             File.Delete(Card);
             Assert.True(m_logger.Open());
             Assert.False(m_logger.IDm.Read());
+            File.WriteAllBytes(Card, IDm);
+            Assert.False(m_logger.IDm.Read());
+            File.WriteAllBytes(Card, card);
+            Assert.True(m_logger.IDm.Read());
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace DrameTor.Tests
     /// </summary>
     public class KT295UTests : IDisposable
     {
-        private static readonly byte[] Serial = { 0x29, 0x50, 0x12, 0x34, 0x56, 0x78, 0x9A, 0xBC };
+        private static readonly byte[] Serial = { 0x09, 0x05, 0x12, 0x34, 0x56, 0x78, 0x9A, 0xBC };
         private readonly string m_image = Path.GetTempFileName();
         private readonly Process m_standIn;
         private readonly string m_port;
@@ -61,7 +61,7 @@ namespace DrameTor.Tests
         {
             Open();
             Assert.True(m_logger.GetSerial(), m_logger.ErrMsg);
-            Assert.Equal("29-50123456789ABC", m_logger.SerialNo);
+            Assert.Equal("09-05123456789ABC", m_logger.SerialNo);
         }
 
         [Fact]

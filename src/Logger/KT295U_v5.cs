@@ -43,11 +43,11 @@ namespace DrameTor.Logger
                         continue;
                     }
                     var sn = new StringBuilder();
-                    sn.Append(Convert.ToString(rxdData[1], 16).ToUpper());
+                    sn.Append(Convert.ToString(rxdData[1], 16).PadLeft(2, '0').ToUpper());
                     sn.Append("-");
                     for (int j = 2; j < rxdData.Length; j++)
                     {
-                        sn.Append(Convert.ToString(rxdData[j], 16).ToUpper());
+                        sn.Append(Convert.ToString(rxdData[j], 16).PadLeft(2, '0').ToUpper());
                     }
                     SerialNo = sn.ToString();
                     return true;

@@ -4,11 +4,13 @@
  * felica_dll_wrapper_basic / felica_dll_wrapper_mobile2 import, and serves one card from a file.
  *
  * The card file: the path in FELICA_CARD, else felica.card in the working directory;
- * IDm 8 bytes, PMm 8 bytes, then 16-byte blocks of service 0x0009.  No file: no card in the field.
+ * IDm 8 bytes, PMm 8 bytes, then 16-byte blocks of service 0x0009.  No file: no card in the field;
+ * a file shorter than 16 bytes: polling fails with a read error.
  */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <unistd.h>
 
 typedef int BOOL;
 
@@ -155,8 +157,8 @@ BOOL polling_and_get_card_information(POLLING *polling, unsigned char *number_of
     if (code != 0xFEE1 && code != 0xFFFF)
         return done();
     data = load_card(&size);
-    if (!data)
-        return done();
+    if (!data)    /* a card file too short to read: a read error, as when the card leaves mid-read */
+        return access(card_path(), F_OK) == 0 ? fail(RW_DATA_RECEIVING_TIME_OUT) : done();
     memcpy(card->idm, data, 8);
     memcpy(card->pmm, data + 8, 8);
     *number_of_cards = 1;
@@ -208,7 +210,7 @@ BOOL rw_communicate_thru(short timeout, short retry, unsigned char *command, uns
         }
         else
         {
-            blocks[n] = (command[i + 1] << 8) | command[i + 2];
+            blocks[n] = command[i + 1] | (command[i + 2] << 8);    /* three-byte element: low byte first */
             i += 3;
         }
         if (HEADER_BYTES + (long)(blocks[n] + 1) * BLOCK_BYTES > size)

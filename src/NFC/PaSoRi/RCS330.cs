@@ -26,10 +26,10 @@ namespace DrameTor.NFC.PaSoRi
         private byte[] m_bytNumberOfCards;
         private String m_strRwError;
         private String m_strFelicaError;
-        private static GCHandle m_gchSystemCode;
-        private static GCHandle m_gchCardIdm;
-        private static GCHandle m_gchCardPmm;
-        private static GCHandle m_gchNumberOfCards;
+        private GCHandle m_gchSystemCode;
+        private GCHandle m_gchCardIdm;
+        private GCHandle m_gchCardPmm;
+        private GCHandle m_gchNumberOfCards;
 
         /// <summary>
         /// コンストラクタ
@@ -64,7 +64,7 @@ namespace DrameTor.NFC.PaSoRi
         /// <summary>
         /// メモリ解放
         /// </summary>
-        public static void FreeHandle()
+        public void FreeHandle()
         {
             /* Handle開放 */
             if (m_gchSystemCode.IsAllocated == true)
@@ -97,8 +97,8 @@ namespace DrameTor.NFC.PaSoRi
         /// </summary>
         protected virtual void Dispose(Boolean disposing)
         {
-            /* 複数回呼び出し防止 */
-            if (this.m_blDisposed == false)
+            /* 複数回呼び出し防止・オープンしていなければ他のインスタンスのリーダー・ライターを閉じない */
+            if (this.m_blDisposed == false && m_gchCardIdm.IsAllocated == true)
             {
                 if (disposing)
                 {
@@ -125,7 +125,7 @@ namespace DrameTor.NFC.PaSoRi
             }
         }
 
-        private static void ErrorRoutine(ref String rwerror, ref String felicaerror)
+        private static void ErrorRoutine(ref String rwerror, ref String felicaerror, Boolean blClose = true)
         {
             EnumrationFeliCaErrorType eFeliCaErrorType = EnumrationFeliCaErrorType.FELICA_ERROR_NOT_OCCURRED;
             EnumrationRwErrorType eRwErrorType = EnumrationRwErrorType.RW_ERROR_NOT_OCCURRED;
@@ -135,8 +135,11 @@ namespace DrameTor.NFC.PaSoRi
             rwerror = Enum.GetName(Type.GetType("DrameTor.NFC.PaSoRi.EnumrationRwErrorType"), eRwErrorType);
             felicaerror = Enum.GetName(Type.GetType("DrameTor.NFC.PaSoRi.EnumrationFeliCaErrorType"), eFeliCaErrorType);
 
-            PaSoRiLib1.CloseReaderWriter();
-            PaSoRiLib1.DisposeLibrary();
+            if (blClose == true)
+            {
+                PaSoRiLib1.CloseReaderWriter();
+                PaSoRiLib1.DisposeLibrary();
+            }
         }
         public string IDm
         {
@@ -291,7 +294,7 @@ namespace DrameTor.NFC.PaSoRi
                     m_strFelicaError = "Value of the time slot is incorrent.";
                 }else if(PaSoRiLib1.PollingAndGetCardInformation(ref m_stPolling, ref m_bytNumberOfCards[0], ref m_stCard) == false)
                 {
-                    ErrorRoutine(ref m_strRwError, ref m_strFelicaError);
+                    ErrorRoutine(ref m_strRwError, ref m_strFelicaError, false);
                 }else if(m_bytNumberOfCards[0] == 0)
                 {
                     m_strFelicaError = "No Target.";
@@ -392,8 +395,8 @@ namespace DrameTor.NFC.PaSoRi
                 else
                 {
                     carddata[i++] = 0x00;
-                    carddata[i++] = code[0];
                     carddata[i++] = code[1];
+                    carddata[i++] = code[0];
                 }
             }
 
