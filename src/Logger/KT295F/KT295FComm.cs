@@ -18,13 +18,13 @@ namespace DrameTor.Logger.KT295F
         internal bool CommunicationThruWrite(int[] blocknum, byte[] packet, int timeout=DEFAULT_TIMEOUT, int retry= DEFAULT_RETRY)
         {
             byte[] rBuff = new byte[2];
-            return m_objSdk.CommunicationThru(servicecode, 8, blocknum, ref packet, ref rBuff, timeout, retry);
+            return m_objSdk.CommunicationThru(servicecode, DrameTor.NFC.PaSoRi.RCS330.CommThruWriteWoeCode, blocknum, ref packet, ref rBuff, timeout, retry);
         }
 
         internal bool CommunicationThruRead(int[] blocknum, ref byte[] packet, int timeout = DEFAULT_TIMEOUT, int retry = DEFAULT_RETRY)
         {
             byte[] rBuff = new byte[2];
-            return m_objSdk.CommunicationThru(servicecode, 6, blocknum, ref packet, ref rBuff, timeout, retry);
+            return m_objSdk.CommunicationThru(servicecode, DrameTor.NFC.PaSoRi.RCS330.CommThruReadWoeCode, blocknum, ref packet, ref rBuff, timeout, retry);
         }
 
         internal bool BlockDataCompare(byte[] src, int src_start, byte[] src_base, int base_start, int size)
