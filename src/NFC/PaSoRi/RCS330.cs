@@ -104,9 +104,9 @@ namespace DrameTor.NFC.PaSoRi
                 {
                 }
                 /* リーダー・ライターをクローズする */
-                Boolean blRet = PaSoRiLib1.CloseReaderWriter();
+                PaSoRiLib1.CloseReaderWriter();
                 /* ライブラリを解放する */
-                Boolean blRet2 = PaSoRiLib1.DisposeLibrary();
+                PaSoRiLib1.DisposeLibrary();
 
                 FreeHandle();
             }
@@ -132,8 +132,8 @@ namespace DrameTor.NFC.PaSoRi
 
             /* 最後に発生したエラーのエラータイプを取得する */
             PaSoRiLib1.GetLastErrorTypes(ref eFeliCaErrorType, ref eRwErrorType);
-            rwerror = Enum.GetName(Type.GetType("DrameTor.NFC.PaSoRi.EnumrationRwErrorType"), eRwErrorType);
-            felicaerror = Enum.GetName(Type.GetType("DrameTor.NFC.PaSoRi.EnumrationFeliCaErrorType"), eFeliCaErrorType);
+            rwerror = Enum.GetName(typeof(EnumrationRwErrorType), eRwErrorType);
+            felicaerror = Enum.GetName(typeof(EnumrationFeliCaErrorType), eFeliCaErrorType);
 
             if (blClose == true)
             {
@@ -250,7 +250,7 @@ namespace DrameTor.NFC.PaSoRi
                 ErrorRoutine(ref m_strRwError, ref m_strFelicaError);
 
                 /* ライブラリを解放する */
-                Boolean blRet2 = PaSoRiLib1.DisposeLibrary();
+                PaSoRiLib1.DisposeLibrary();
 
                 FreeHandle();
                 return blRet;
