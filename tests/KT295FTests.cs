@@ -37,7 +37,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F1_OpenAndClose()
+        public void OpenAndClose()
         {
             Assert.True(m_logger.Open());
             Assert.True(m_logger.Close());
@@ -45,7 +45,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F1_RCS330AloneThroughIFeliCa()
+        public void RCS330AloneThroughIFeliCa()
         {
             IFeliCa reader = new RCS330();
             Assert.True(reader.Open());
@@ -55,7 +55,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F1_DisposingAnotherReaderLeavesThisOneOpen()
+        public void DisposingAnotherReaderLeavesThisOneOpen()
         {
             var other = new RCS330();
             OpenAndPoll();
@@ -64,7 +64,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F2_ReadIDm()
+        public void ReadIDm()
         {
             Assert.True(m_logger.Open());
             Assert.True(m_logger.IDm.Read());
@@ -72,7 +72,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F3_ReadSpecs()
+        public void ReadSpecs()
         {
             OpenAndPoll();
             var specs = m_logger.Register.Specs;
@@ -90,7 +90,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F4_ReadSensorsAndTrial()
+        public void ReadSensorsAndTrial()
         {
             OpenAndPoll();
             var sensors = m_logger.Sensors;
@@ -108,7 +108,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void F4_WriteSensorAndTrial()
+        public void WriteSensorAndTrial()
         {
             OpenAndPoll();
             var sensors = m_logger.Sensors;

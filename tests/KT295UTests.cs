@@ -44,7 +44,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U1_OpenAndClose()
+        public void OpenAndClose()
         {
             Assert.True(m_logger.Open(m_port, 9600), m_logger.ErrMsg);
             Assert.True(m_logger.Close());
@@ -57,7 +57,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U2_GetSerial()
+        public void GetSerial()
         {
             Open();
             Assert.True(m_logger.GetSerial(), m_logger.ErrMsg);
@@ -65,7 +65,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U3_ReadRegisters()
+        public void ReadRegisters()
         {
             Open();
             Assert.True(m_logger.Register.Read(), m_logger.ErrMsg);
@@ -86,7 +86,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U4_ReadSensors()
+        public void ReadSensors()
         {
             Open();
             var sensors = m_logger.Sensors;
@@ -99,7 +99,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U5_WriteSensor()
+        public void WriteSensor()
         {
             Open();
             var sensors = m_logger.Sensors;
@@ -110,7 +110,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U6_ReadTrial()
+        public void ReadTrial()
         {
             Open();
             var sensors = m_logger.Sensors;
@@ -122,7 +122,7 @@ namespace DrameTor.Tests
         }
 
         [Fact]
-        public void U7_WriteTrial()
+        public void WriteTrial()
         {
             Open();
             var sensors = m_logger.Sensors;
